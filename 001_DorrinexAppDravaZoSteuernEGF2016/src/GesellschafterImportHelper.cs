@@ -1,4 +1,3 @@
-using Dorrinex.Steuern.ESt2016.GewinnEinkünfte.Model;
 using Dorrinex.Steuern.Types;
 using Dorrinex.ModelSystem.Contracts.Core;
 using Dorrinex.ModelSystem.Core;

@@ -4,7 +4,6 @@ using Dorrinex.ModelSystem.Contracts.Core;
 using System;
 using System.Data;
 using System.Linq;
-using Dorrinex.App.Steuern.ESt.Model;
 using Dorrinex.ModelSystem.Runtime.Core;
 using Dorrinex.Steuern.EStUIConfiguration;
 using Dorrinex.ModelSystem.Core;

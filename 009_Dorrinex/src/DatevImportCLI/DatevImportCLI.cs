@@ -28,6 +28,17 @@ namespace Dorrinex.DatevImportCLI
     private string m_CurFilename;
     private GesellschafterImp m_pGesellschafterImp;
     private TMandant* m_pMandant;
+    // progress, abort, end and result of the engine's run, and the auto options:
+    uint m_Count;
+    int m_MaxCount;
+    bool m_Aborted;
+    bool m_Ended;
+    long m_Result;
+    bool m_AutoRename;
+    uint m_AutoStep;
+    uint m_AutoNr;
+    uint m_Jahr;
+    int m_ProjectNr;
 
     private static DatevImportCLI m_Preload_DatevImportCLI = null;
 	  /// <summary>
@@ -177,6 +188,117 @@ namespace Dorrinex.DatevImportCLI
       return bRet;
     }
 
+    public void Protocol(String protocol)
+    { ProtocolOut(protocol, 0); }
+
+    public void ProtocolDebug(String protocol, int nCase)
+    { ProtocolOut(protocol, nCase); }
+
+    public bool CheckCreateMandantenProjekt(String mandantennummer, int projektnummer, int jahr, int type)
+    { m_ProjectNr = projektnummer; m_Jahr = (uint)jahr; return true; }
+
+    public bool CloseMandantenProjekt()
+    { return true; }
+
+    public bool ImportStamm(StammFieldInfo fi, String value, String ID1, uint ID2, uint ID3, uint extraToken)
+    { return true; }
+
+    public DELETEPROJECTVJALL DeleteProjectVJAll()
+    { return default(DELETEPROJECTVJALL); }
+
+    public bool OnBegin(bool bIsExport)
+    { m_Count = 0; m_Result = 0; m_Aborted = false; m_Ended = false; return true; }
+
+    public bool OnEnd(long Result)
+    { m_Result = Result; m_Ended = true; return true; }
+
+    public bool StepIt()
+    { m_Count++; return !m_Aborted; }
+
+    public bool GoOn(bool b)
+    { m_Aborted |= !b; return !m_Aborted; }
+
+    public bool GoOn()
+    { return !m_Aborted; }
+
+    public bool Stop()
+    { m_Aborted = true; return true; }
+
+    public uint GetCount()
+    { return m_Count; }
+
+    public bool IsAborted()
+    { return m_Aborted; }
+
+    public bool IsEnded()
+    { return m_Ended; }
+
+    public bool IsDebug_Filltest()
+    { return false; }
+
+    public bool GetOption(string key, ref string value)
+    { return GetRuntimeVariabale(key, ref value); }
+
+    public bool IsChangeMandantenNr()
+    { return false; }
+
+    public bool AutoRename()
+    { return m_AutoRename; }
+
+    public void AutoRename(bool val)
+    { m_AutoRename = val; }
+
+    public uint AutoStep()
+    { return m_AutoStep; }
+
+    public void AutoStep(uint val)
+    { m_AutoStep = val; }
+
+    public uint AutoNr()
+    { return m_AutoNr; }
+
+    public void AutoNr(uint val)
+    { m_AutoNr = val; }
+
+    public bool StepTo(int lPercent)
+    { m_Count = (uint)(m_MaxCount * lPercent / 100); return !m_Aborted; }
+
+    public bool SetCurrentMandantInfo(string pszInfo, string nummer)
+    { return ProtocolOut(pszInfo + " " + nummer, 0); }
+
+    public bool SetCurrentProjectInfo(string pszInfo)
+    { return ProtocolOut(pszInfo, 0); }
+
+    public bool SetCurrentDateiInfo(string pszInfo, bool exportFile)
+    { m_CurFilename = pszInfo; return true; }
+
+    public bool SetMaxCount(int MaxFiles)
+    { m_MaxCount = MaxFiles; return true; }
+
+    public bool SetAkteInfo(AkteInfo akteInfo)
+    { return true; }
+
+    public bool SetExcelInfo(ExcelInfo excelInfo)
+    { return true; }
+
+    public bool SetStammdatenInfo(ref StammdatenInfo stammdatenInfo)
+    { return true; }
+
+    public bool CheckDeleteProject()
+    { return false; }
+
+    public uint Jahr()
+    { return m_Jahr; }
+
+    public bool IsDeleteProjectVJ()
+    { return false; }
+
+    public int ProjectNr()
+    { return m_ProjectNr; }
+
+    public long GetResult()
+    { return m_Result; }
+
     #endregion
 
     private void getFreigegebeneJahre()
@@ -192,6 +314,7 @@ namespace Dorrinex.DatevImportCLI
       m_pMandant = null;
       m_FreiJahrEST = 0;
       m_FreiJahrEGF = 0;
+      DatevImportFO.SetImportControl(new DatevImportControlImp(this));
 	  }
     /// <summary>
     /// Created on first use and reused afterwards. DESTRUCTOR drops the reference, and the next

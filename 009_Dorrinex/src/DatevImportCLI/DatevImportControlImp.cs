@@ -190,7 +190,7 @@ namespace Dorrinex.DatevImportCLI
     /// Answered locally from this instance's file name, not from the parent's GetCurrentFile.
     /// </summary>
     public override string GetCurrentFile()
-    { return FileName; }
+    { return m_FileName; }
 
     public override int OpenSession(ref VersionSession session, String mandantennummer, String modelName, int modelJahr, String user, FormGroup formgroup, String alternativenName, SynchronizationContext context)
     {

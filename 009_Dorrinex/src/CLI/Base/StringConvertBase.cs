@@ -8,13 +8,9 @@ using Dorrinex.CLI.Base;
 namespace Dorrinex.CLI.Base 
 {
 	using Dorrinex.Business.Steuern.DatevImport;
-	using Dorrinex.Business.Steuern.DatevImport.Base;
 	using Dorrinex.Business.Steuern.DatevImport.Integration;
 	using Dorrinex.Business.Steuern.DatevImport.TransBase;
-	using Dorrinex.Connect.Model;
 	using Dorrinex.Connect.Model.FO;
-	using Dorrinex.Model.System.Managing;
-	using Dorrinex.Model.System.Managing.Service;
 	using Dorrinex.ModelSystem.Common.Core;
 	using Dorrinex.ModelSystem.Runtime.Core;
 

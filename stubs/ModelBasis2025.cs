@@ -1,0 +1,58 @@
+// Stand-in for the host's 2025 profit-statement model (Dorrinex.Steuern.BasisGewinnEinkünfte2025.GewinnEinkünfte.Model),
+// which the ESt2025 asset schedule transfer fills: the businesses and their asset schedules. Behaviour sits in the model-system base types.
+using Dorrinex.ModelSystem.Core;
+using Dorrinex.Steuern.Types;
+
+namespace Dorrinex.Steuern.BasisGewinnEinkünfte2025.GewinnEinkünfte.Model
+{
+    using Zeilen = ModelObjectList<EÜREineAnlageAnlageAVEingabeEineZeile>;
+
+    public class EÜREineAnlage : ModelObject
+    {
+        public StringField FibuMandant { get; } = new StringField();
+        public StringField ArtDesBetriebes { get; } = new StringField();
+        public QualifiedModelObjectList<EÜRAusgabeNachEingabetyp> AusgabeNachEingabetyp { get; } = new QualifiedModelObjectList<EÜRAusgabeNachEingabetyp>(typeof(Eingabetyp));
+        public EÜREineAnlageAnlageAV AnlageEÜRAV { get; } = new EÜREineAnlageAnlageAV();
+    }
+
+    public class EÜRAusgabeNachEingabetyp : ModelObject { }
+
+    public class EÜREineAnlageAnlageAV : ModelObject
+    {
+        public EÜREineAnlageAnlageAVEingabe Eingabe { get; } = new EÜREineAnlageAnlageAVEingabe();
+    }
+
+    public class EÜREineAnlageAnlageAVEingabe : ModelObject
+    {
+        public StringField AnlMandant { get; } = new StringField();
+        public Zeilen Grundstücke_GrundUndBoden { get; } = new Zeilen();
+        public Zeilen Grundstücke_Gebäude { get; } = new Zeilen();
+        public Zeilen Grundstücke_Andere { get; } = new Zeilen();
+        public Zeilen Arbeitszimmer_GrundUndBoden { get; } = new Zeilen();
+        public Zeilen Arbeitszimmer_Gebäudeanteil { get; } = new Zeilen();
+        public Zeilen ImmmaterielleWg { get; } = new Zeilen();
+        public Zeilen BeweglicheWG_Kfz { get; } = new Zeilen();
+        public Zeilen BeweglicheWG_Büroaustattung { get; } = new Zeilen();
+        public Zeilen BeweglicheWG_Andere { get; } = new Zeilen();
+        public Zeilen Sammelposten_lfdWJ { get; } = new Zeilen();
+        public Zeilen Sammelposten_WJMinus1Jahr { get; } = new Zeilen();
+        public Zeilen Sammelposten_WJMinus2Jahre { get; } = new Zeilen();
+        public Zeilen Sammelposten_WJMinus3Jahre { get; } = new Zeilen();
+        public Zeilen Sammelposten_WJMinus4Jahre { get; } = new Zeilen();
+        public Zeilen Finanzanlagen_AnteileUnternehmen { get; } = new Zeilen();
+        public Zeilen Finanzanlagen_Andere { get; } = new Zeilen();
+        public Zeilen Umlaufvermögen { get; } = new Zeilen();
+        public Zeilen KontenOhneTaxonomie { get; } = new Zeilen();
+    }
+
+    public class EÜREineAnlageAnlageAVEingabeEineZeile : ModelObject
+    {
+        public StringField Bezeichnung { get; } = new StringField();
+        public DecimalField AHK { get; } = new DecimalField();
+        public DecimalField BuchwertZumBeginnWj { get; } = new DecimalField();
+        public DecimalField Zugänge { get; } = new DecimalField();
+        public DecimalField Abgänge { get; } = new DecimalField();
+        public DecimalField AfaAuflösungsbetrag { get; } = new DecimalField();
+        public DecimalField SonderAfa7gEStG { get; } = new DecimalField();
+    }
+}
