@@ -52,7 +52,11 @@ namespace Dorrinex.Tests
         private readonly Bridge _bridge = new Bridge();
         private readonly string _folder = ImportBridge.PrepareDatabase();
 
-        public void Dispose() => _bridge.Dispose();
+        public void Dispose()
+        {
+            _bridge.CloseSession();
+            _bridge.Dispose();
+        }
 
         private string LastProtocol => DatevImport.Protokoll.Last();
 

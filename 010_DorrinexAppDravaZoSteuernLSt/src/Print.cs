@@ -92,7 +92,7 @@ namespace Dorrinex.App.DravaZo.Steuern.LSt
             if (config.ValueType == typeof(DateTime))
             {
                 Controls.Add(new LabelControl { Text = config.Key, Location = new System.Drawing.Point(14, top + 3), AutoSizeMode = LabelAutoSizeMode.Horizontal });
-                editor = new DateEdit { ShowCheckBox = true, Location = new System.Drawing.Point(200, top), Width = 160 };
+                editor = new DateEdit { ShowCheckBox = true, Format = DateTimePickerFormat.Short, Location = new System.Drawing.Point(200, top), Width = 160 };
             }
             else
             {
