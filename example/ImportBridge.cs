@@ -58,6 +58,7 @@ namespace Dorrinex.Example
                 Console.WriteLine("Import bridge: ToPszString reads back \"{0}\"", new string(psz));
                 Console.WriteLine("Import bridge: CloseSession {0}, again {1}", bridge.CloseSession(), bridge.CloseSession());
             }
+            Console.WriteLine("Import bridge: DBHelper.Close {0}, the configuration stays: {1}", DBHelper.Close(), DBHelper.DBConf()?.DatabasePath);
             Console.WriteLine("Import bridge: protocol: {0}", string.Join(" | ", DatevImport.Protokoll));
         }
     }

@@ -71,6 +71,7 @@ namespace Dorrinex.Tests
             Assert.Null(session);
             Environment.SetEnvironmentVariable("FASTOBJECTS_DB", folder);
             Assert.True(DBHelper.Open());
+            Assert.Equal(folder, DBHelper.DBConf().DatabasePath);
             Assert.Equal(1, _bridge.OpenSession(ref session, "", "EGF", 2021, "", FormGroup.EGF, "", SynchronizationContext.Current));
 
             Assert.Equal(0, _bridge.OpenSession(ref session, "20099", "EGF", 2021, "", FormGroup.EGF, "", SynchronizationContext.Current));
