@@ -36,13 +36,13 @@ namespace Dorrinex.ModelSystem.Core
 
     public abstract class ModelField : ModelElement
     {
-        public Datenherkunft Origin { get; private set; }
+        public Datenherkunft? Origin { get; private set; }
         public bool ReadOnly { get; set; }
         public abstract bool HasValue { get; }
 
         public void SetActiveOrigin(Datenherkunft origin) => Origin = origin;
 
-        /// <summary>A written value takes the origin pushed on the model, otherwise UI.</summary>
+        /// <summary>A field never written has no origin; a written value takes the origin pushed on the model, otherwise UI.</summary>
         protected void OnWritten() => Origin = Root?.ActiveOrigin ?? Datenherkunft.UI;
     }
 

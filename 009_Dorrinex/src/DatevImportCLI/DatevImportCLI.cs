@@ -119,6 +119,7 @@ namespace Dorrinex.DatevImportCLI
       FastObjectsConfiguration dbconf = DBHelper.DBConf();
 
       DatevImportFOProtocolOut protocol = new DatevImportFOProtocolOut(this.ProtocolOut);
+      DatevImportFO.SetImportControl(new DatevImportControlImp(this));
       int iRet = DatevImportFO.OpenSession(ref session, protocol,
                                            dbconf,
                                            mandantennummer,
@@ -314,7 +315,6 @@ namespace Dorrinex.DatevImportCLI
       m_pMandant = null;
       m_FreiJahrEST = 0;
       m_FreiJahrEGF = 0;
-      DatevImportFO.SetImportControl(new DatevImportControlImp(this));
 	  }
     /// <summary>
     /// Created on first use and reused afterwards. DESTRUCTOR drops the reference, and the next
