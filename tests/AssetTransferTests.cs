@@ -39,12 +39,20 @@ namespace Dorrinex.Tests
         }
 
         [Fact]
-        public void A_second_transfer_replaces_the_rows_of_the_first()
+        public void A_second_transfer_replaces_the_rows_of_the_first_and_those_typed_in_but_keeps_other_origins()
         {
             ESt2025Transfer.TransferAVEUER(_host.Est);
+            var kfz = Anlagen[1].AnlageEÜRAV.Eingabe.BeweglicheWG_Kfz;
+            kfz.AddNew().Bezeichnung.Value = "Fahrrad";
+            _host.Est.Model.PushOrigin(Datenherkunft.EstA);
+            var esta = kfz.AddNew();
+            esta.Bezeichnung.Value = "Anhänger";
+            esta.AHK.Value = 4000m;
+            _host.Est.Model.PopOrigin();
+
             ESt2025Transfer.TransferAVEUER(_host.Est);
 
-            Assert.Equal(2, Anlagen[1].AnlageEÜRAV.Eingabe.BeweglicheWG_Kfz.Count);
+            Assert.Equal(new[] { "Anhänger", "PKW", "LKW" }, Enumerable.Range(0, kfz.Count).Select(i => kfz[i].Bezeichnung.Value));
             Assert.Equal(1, Anlagen[1].AnlageEÜRAV.Eingabe.Sammelposten_lfdWJ.Count);
         }
 
@@ -84,12 +92,16 @@ namespace Dorrinex.Tests
         private FormInfo Form(FormNames name) => _host.Egf.Model.Forms.GetFormInfoOrDefault(name);
 
         [Fact]
-        public void The_selected_statement_gets_the_asset_rows_of_its_lines()
+        public void The_selected_statement_gets_the_asset_rows_of_its_annexs_own_client()
         {
+            var eingabe = Anlagen[0].AnlageEÜRAV.Eingabe;
+            eingabe.AnlMandant.Value = "20005";
+            Uebernahme.Anlagenbestand["20005"] = Uebernahme.Anlagenbestand["20001"];
+            Uebernahme.Anlagenbestand.Remove("20001");
+
             EGF2019Transfer.TransferAVEUER(_host.Egf);
 
-            var eingabe = Anlagen[0].AnlageEÜRAV.Eingabe;
-            Assert.Equal("20001", eingabe.AnlMandant.Value);
+            Assert.Equal("20005", eingabe.AnlMandant.Value);
             Assert.Equal(2, eingabe.BeweglicheWG_Kfz.Count);
             Assert.Equal(1000m, eingabe.BeweglicheWG_Kfz[0].SonderAfa7gEStG.Value);
             Assert.False(eingabe.BeweglicheWG_Kfz[0].Abgänge.HasValue);
@@ -99,10 +111,13 @@ namespace Dorrinex.Tests
         }
 
         [Fact]
-        public void A_repeated_transfer_replaces_its_rows_and_keeps_those_typed_in()
+        public void A_repeated_transfer_replaces_its_rows_and_those_of_EstA_and_keeps_those_typed_in()
         {
             var handeingabe = Anlagen[0].AnlageEÜRAV.Eingabe.BeweglicheWG_Kfz.AddNew();
             handeingabe.Bezeichnung.Value = "Fahrrad";
+            _host.Egf.Model.PushOrigin(Datenherkunft.EstA);
+            Anlagen[0].AnlageEÜRAV.Eingabe.BeweglicheWG_Kfz.AddNew().Bezeichnung.Value = "Anhänger";
+            _host.Egf.Model.PopOrigin();
 
             EGF2019Transfer.TransferAVEUER(_host.Egf);
             EGF2019Transfer.TransferAVEUER(_host.Egf);

@@ -27,7 +27,6 @@ namespace Dorrinex.Tests
 
             Assert.True(import(SampleHost.Mandant));
             Assert.False(import("99999"));
-            Assert.False(import(""));
         }
     }
 

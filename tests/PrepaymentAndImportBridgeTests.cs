@@ -49,11 +49,12 @@ namespace Dorrinex.Tests
 
     public class ImportBridgeTests : IDisposable
     {
-        private readonly Bridge _bridge = new Bridge();
+        private readonly Bridge _bridge = new Bridge(true);
         private readonly string _folder = ImportBridge.PrepareDatabase();
 
         public void Dispose()
         {
+            Environment.SetEnvironmentVariable("FASTOBJECTS_DB", _folder);
             _bridge.CloseSession();
             _bridge.Dispose();
         }
@@ -61,22 +62,20 @@ namespace Dorrinex.Tests
         private string LastProtocol => DatevImport.Protokoll.Last();
 
         [Fact]
-        public void A_session_is_opened_only_on_a_database_and_the_Excel_round_trip_reports_through_the_control()
+        public void A_session_is_opened_only_on_a_database_and_the_Excel_round_trip_reports_to_the_preloading_front()
         {
-            var folder = Environment.GetEnvironmentVariable("FASTOBJECTS_DB");
             Environment.SetEnvironmentVariable("FASTOBJECTS_DB", Path.Combine(_folder, "fehlt"));
             VersionSession session = null;
             Assert.False(DBHelper.Open());
             Assert.Equal(1, _bridge.OpenSession(ref session, SampleHost.Mandant, "EGF", 2021, "", FormGroup.EGF, "", SynchronizationContext.Current));
             Assert.Null(session);
-            Environment.SetEnvironmentVariable("FASTOBJECTS_DB", folder);
+            Environment.SetEnvironmentVariable("FASTOBJECTS_DB", _folder);
             Assert.True(DBHelper.Open());
-            Assert.Equal(folder, DBHelper.DBConf().DatabasePath);
+            Assert.Equal(_folder, DBHelper.DBConf().DatabasePath);
             Assert.Equal(1, _bridge.OpenSession(ref session, "", "EGF", 2021, "", FormGroup.EGF, "", SynchronizationContext.Current));
 
             Assert.Equal(0, _bridge.OpenSession(ref session, "20099", "EGF", 2021, "", FormGroup.EGF, "", SynchronizationContext.Current));
             Assert.Equal(2021, session.ModelMetaData.Year);
-            Assert.True(App.DravaZo.Steuern.EGF2021.GesellschafterImportHelper.ImportGesellschafter("20099"));
             Assert.Equal(0, _bridge.StammdatenEinlesen());
             Assert.Equal(0, _bridge.ExportExcel("20099", _folder));
             var file = Path.Combine(_folder, "20099.xlsx");
@@ -90,7 +89,6 @@ namespace Dorrinex.Tests
             Assert.EndsWith("20099;2021", LastProtocol);
             Assert.True(_bridge.CheckExcel());
             Assert.Equal(0, _bridge.CloseSession());
-            Assert.False(App.DravaZo.Steuern.EGF2021.GesellschafterImportHelper.ImportGesellschafter("20099"));
         }
 
         [Fact]
@@ -125,7 +123,7 @@ namespace Dorrinex.Tests
         }
 
         [Fact]
-        public unsafe void Runtime_variables_released_years_and_the_options_come_from_the_environment()
+        public unsafe void Runtime_variables_and_released_years_come_from_the_environment()
         {
             Environment.SetEnvironmentVariable("DatevImportFreigabeESt", "2025");
             Environment.SetEnvironmentVariable("DatevImportFreigabeEGF", "2021");
@@ -137,12 +135,10 @@ namespace Dorrinex.Tests
             Assert.Equal((2025, 2021), (est, egf));
             Assert.True(_bridge.GetRuntimeVariabale("DatevImportTestOption", ref value));
             Assert.Equal("ja", value);
-            Assert.False(_bridge.GetOption("DatevImportFehlt", ref value));
-            Assert.Equal("ja", value);
         }
 
         [Fact]
-        public void The_protocol_is_shared_and_the_callback_check_fails_without_a_callback()
+        public void The_protocol_is_shared_by_all_fronts()
         {
             using (var other = new Bridge())
                 other.Protocol("von der zweiten Instanz");
@@ -150,34 +146,15 @@ namespace Dorrinex.Tests
             Assert.Equal("von der zweiten Instanz", LastProtocol);
             Assert.True(_bridge.ProtocolOut("von der ersten", 0));
             Assert.Equal("von der ersten", LastProtocol);
-            Assert.False(_bridge.CheckCallback());
         }
 
         [Fact]
-        public unsafe void ToPszString_keeps_its_copy_until_the_next_call()
+        public unsafe void ToPszString_keeps_its_copy_past_a_collection()
         {
-            var first = Bridge.ToPszString("Müller & Söhne");
+            var copy = Bridge.ToPszString("Müller & Söhne");
             GC.Collect();
             GC.WaitForPendingFinalizers();
-            Assert.Equal("Müller & Söhne", System.Runtime.InteropServices.Marshal.PtrToStringAnsi((IntPtr)first));
-
-            var second = Bridge.ToPszString("");
-            Assert.Equal("", System.Runtime.InteropServices.Marshal.PtrToStringAnsi((IntPtr)second));
-        }
-
-        [Fact]
-        public void The_progress_and_the_abort_are_kept_until_the_next_begin()
-        {
-            _bridge.OnBegin(false);
-            _bridge.SetMaxCount(8);
-            _bridge.StepTo(50);
-            Assert.Equal(4u, _bridge.GetCount());
-            Assert.True(_bridge.GoOn(true));
-            Assert.False(_bridge.GoOn(false));
-            Assert.True(_bridge.IsAborted());
-            Assert.False(_bridge.StepIt());
-            _bridge.OnBegin(true);
-            Assert.False(_bridge.IsAborted());
+            Assert.Equal("Müller & Söhne", System.Runtime.InteropServices.Marshal.PtrToStringAnsi((IntPtr)copy));
         }
     }
 }

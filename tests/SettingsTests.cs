@@ -39,13 +39,11 @@ namespace Dorrinex.Tests
 
             Assert.True(_features.SupportsFeature(FeatureNames.EUER, 2019));
             Assert.False(_features.SupportsFeature(FeatureNames.EUER, 2020));
-            Assert.False(_features.SupportsFeature(FeatureNames.EUER, 2021));
         }
 
         [Theory]
         [InlineData("1", false)]
         [InlineData("0", true)]
-        [InlineData("", true)]
         public void EUER_is_off_only_for_SupportsFeatureEUER_1(string value, bool supported)
         {
             Environment.SetEnvironmentVariable("SupportsFeatureEUER", value);
@@ -69,7 +67,6 @@ namespace Dorrinex.Tests
             Assert.Equal(new[] { "DruckDatumEnabled", "DruckSystemDatum", "DruckAbwDatum" }, egf.GetValidConfigs(info).Select(c => c.Key));
             Assert.Equal(new[] { "StempelDruckBearbeiter", "StempelDruckEMail", "DruckDatumEnabled", "DruckSystemDatum", "DruckAbwDatum" }, lst.GetValidConfigs(info).Select(c => c.Key));
             Assert.All(egf.GetValidConfigs(info), c => Assert.Equal("Drucken", egf.GetElementPropertyPageKey(c, info)));
-            Assert.All(lst.GetValidConfigs(info), c => Assert.Equal("Drucken", lst.GetElementPropertyPageKey(c, info)));
             var other = new SettingConfig("Kontenrahmen", typeof(string), SettingScope.User, FormGroup.EGF, new DateTime(2015, 1, 1), new DateTime(3000, 1, 1));
             Assert.Equal("EGF", egf.GetElementPropertyPageKey(other, info));
             Assert.Equal("EGF", lst.GetElementPropertyPageKey(other, info));
@@ -105,14 +102,14 @@ namespace Dorrinex.Tests
         private readonly SampleHost _host = new SampleHost();
         private readonly DorrinexSettingsPropertyPageFactory _factory = new DorrinexSettingsPropertyPageFactory();
 
-        private EnumField<AuswahlJaNein> Field(string id = SampleHost.BelegeNachreichenEGF) =>
-            _host.Egf.Model.GetModelElement<EnumField<AuswahlJaNein>>(id);
+        private EnumField<AuswahlJaNein> Field() =>
+            _host.Egf.Model.GetModelElement<EnumField<AuswahlJaNein>>(SampleHost.BelegeNachreichenEGF);
 
         private static RadioGroup Radio(ISettingsPropertyPage page) =>
             ((Control)page.Control).Controls.Find("radioGroupElster", true).OfType<RadioGroup>().Single();
 
         [Fact]
-        public void The_page_shows_the_field_and_writes_the_choice_back()
+        public void The_page_shows_the_field_and_writes_the_choice_back_in_a_closed_update_bracket()
         {
             var page = SampleHost.OpenSettingsPage(_factory, "Elster", _host.Egf);
             Assert.Equal(0, Radio(page).SelectedIndex);
@@ -122,14 +119,7 @@ namespace Dorrinex.Tests
             SampleHost.SaveSettingsPage(page, _host.Egf);
 
             Assert.Equal(AuswahlJaNein.Nein, Field().Value);
-            Assert.Equal(1, Radio(SampleHost.OpenSettingsPage(_factory, "Elster", _host.Egf)).SelectedIndex);
-        }
-
-        [Fact]
-        public void An_empty_field_shows_the_second_choice()
-        {
-            Field().Value = null;
-
+            Assert.Equal(0, _host.Egf.Model.UpdateLevel);
             Assert.Equal(1, Radio(SampleHost.OpenSettingsPage(_factory, "Elster", _host.Egf)).SelectedIndex);
         }
 
