@@ -51,7 +51,8 @@ namespace Dorrinex.Example
                 SampleHost.SendCppEvent(page, "job-event://Dorrinex.JobIntegration/OnLoadCurrent", "job://10001/elster", "<ModelJobElsterData><Fallart>7</Fallart></ModelJobElsterData>");
                 var xml = SampleHost.SendCppEvent(page, "job-event://Dorrinex.JobIntegration/OnSaveCurrent", "job://10001/elster", null);
                 var saved = (ModelJobElsterData)new XmlSerializer(typeof(ModelJobElsterData)).Deserialize(new StringReader(xml));
-                Console.WriteLine("ELSTER job page {0}: loaded case type 7, saved case type {1}, can close: {2}", name, saved.Fallart, page.CanClose(SaveMode.Save));
+                SampleHost.SendCppEvent(page, "job-event://Dorrinex.JobIntegration/OnLoadCurrent", "job://10001/elster", xml);
+                Console.WriteLine("ELSTER job page {0}: loaded case type 7, saved case type {1} and loaded it back, can close: {2}", name, saved.Fallart, page.CanClose(SaveMode.Save));
             }
 
             // 3. feature configuration

@@ -50,10 +50,11 @@ namespace Dorrinex.Tests
         [InlineData("ModelJobElsterControlESt2016", 14018)]
         [InlineData("ModelJobElsterControlESt2018", 14018)]
         [InlineData("ModelJobElsterControlESt2022", 14018)]
-        public void Save_hands_back_the_loaded_job_with_the_products_case_type(string name, int fallart)
+        public void Save_hands_back_the_loaded_job_with_the_products_case_type_and_a_load_reads_it_back(string name, int fallart)
         {
             var page = Page(name);
             SampleHost.SendCppEvent(page, "job-event://Dorrinex.JobIntegration/OnInitializePropertyPage", Link, "<ModelJobElsterData><Fallart>7</Fallart></ModelJobElsterData>");
+            SampleHost.SendCppEvent(page, Load, Link, SampleHost.SendCppEvent(page, Save, Link, null));
 
             Assert.Equal(fallart, SavedFallart(page));
             Assert.True(page.CanClose(SaveMode.Save));

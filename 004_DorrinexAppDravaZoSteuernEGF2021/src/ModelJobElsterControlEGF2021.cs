@@ -147,8 +147,8 @@ namespace Dorrinex.App.DravaZo.Steuern.EGF2021.ModelJobElster
             // reader.
             if (!string.IsNullOrEmpty(cppEventArgs.EventData))
             {
-                using (var stream = new MemoryStream(Encoding.UTF8.GetBytes(cppEventArgs.EventData)))
-                using (var reader = XmlReader.Create(stream, new XmlReaderSettings { DtdProcessing = DtdProcessing.Prohibit, XmlResolver = null }))
+                using (var text = new StringReader(cppEventArgs.EventData))
+                using (var reader = XmlReader.Create(text, new XmlReaderSettings { DtdProcessing = DtdProcessing.Prohibit, XmlResolver = null }))
                 {
                     var serializer = new XmlSerializer(typeof(ModelJobElsterData));
                     _data = (ModelJobElsterData)serializer.Deserialize(reader);

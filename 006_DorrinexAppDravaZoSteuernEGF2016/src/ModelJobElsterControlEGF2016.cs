@@ -115,10 +115,10 @@ namespace Dorrinex.App.DravaZo.Steuern.EGF2016.ModelJobElster
             // earlier load stay unchanged.
             if (!string.IsNullOrEmpty(cppEventArgs.EventData))
             {
-                using (MemoryStream wrapperStream = new MemoryStream(System.Text.Encoding.UTF8.GetBytes(cppEventArgs.EventData)))
+                using (StringReader wrapperReader = new StringReader(cppEventArgs.EventData))
                 {
                     System.Xml.Serialization.XmlSerializer ser = new System.Xml.Serialization.XmlSerializer(typeof(ModelJobElsterData));
-                    _data = (ModelJobElsterData)ser.Deserialize(wrapperStream);
+                    _data = (ModelJobElsterData)ser.Deserialize(wrapperReader);
                 }
             }
 

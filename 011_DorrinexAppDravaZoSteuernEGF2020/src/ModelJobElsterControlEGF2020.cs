@@ -169,10 +169,10 @@ namespace Dorrinex.App.DravaZo.Steuern.EGF2020.ModelJobElster
             _jobInfo = BasicJobInformation.CreateFromLink(cppEventArgs.URI);
             if (!string.IsNullOrEmpty(cppEventArgs.EventData))
             {
-                using (MemoryStream stream = new MemoryStream(Encoding.UTF8.GetBytes(cppEventArgs.EventData)))
+                using (StringReader reader = new StringReader(cppEventArgs.EventData))
                 {
                     XmlSerializer serializer = new XmlSerializer(typeof(ModelJobElsterData));
-                    _data = (ModelJobElsterData)serializer.Deserialize(stream);
+                    _data = (ModelJobElsterData)serializer.Deserialize(reader);
                 }
             }
             // With empty EventData, settings from an earlier load are kept, and defaults are

@@ -176,13 +176,13 @@ namespace Dorrinex.App.DravaZo.Steuern.ESt2016.ModelJobElster
 			// If there is no xml we create a new empty class
 			if (!String.IsNullOrEmpty(cppEventArgs.EventData))
 			{
-				// The XML string is turned into UTF-8 bytes so the serializer can read it as a
-				// stream. Malformed XML makes Deserialize throw, and the exception escapes this
-				// event handler.
-				using (var memStream = new MemoryStream(Encoding.UTF8.GetBytes(cppEventArgs.EventData)))
+				// The XML string is read as text, so the UTF-16 that the saved declaration names
+				// does not matter. Malformed XML makes Deserialize throw, and the exception escapes
+				// this event handler.
+				using (var textReader = new StringReader(cppEventArgs.EventData))
 				{
 					var serializer = new XmlSerializer(typeof(ModelJobElsterData));
-					_data = (ModelJobElsterData)serializer.Deserialize(memStream);
+					_data = (ModelJobElsterData)serializer.Deserialize(textReader);
 				}
 			}
 

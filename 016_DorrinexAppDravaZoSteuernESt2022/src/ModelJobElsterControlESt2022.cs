@@ -110,12 +110,12 @@ namespace Dorrinex.App.DravaZo.Steuern.ESt2022.ModelJobElster
             _jobInfo = Dorrinex.DravaZo.ModelJobIntegration.BasicJobInformation.CreateFromLink(cppEventArgs.URI);
             if (!string.IsNullOrEmpty(cppEventArgs.EventData))
             {
-                // The deserializer takes a stream, so the XML string is encoded as UTF-8 bytes
-                // first.
-                using (MemoryStream stream = new MemoryStream(Encoding.UTF8.GetBytes(cppEventArgs.EventData)))
+                // The XML string is read as text, so the UTF-16 that the saved declaration names
+                // does not matter.
+                using (StringReader reader = new StringReader(cppEventArgs.EventData))
                 {
                     XmlSerializer xs = new XmlSerializer(typeof (ModelJobElsterData));
-                    _data = (ModelJobElsterData) xs.Deserialize(stream);
+                    _data = (ModelJobElsterData) xs.Deserialize(reader);
                 }
             }
             // Also covers empty event data, where settings from an earlier load are kept, so a

@@ -121,7 +121,7 @@ namespace Dorrinex.App.DravaZo.Steuern.ESt2018.ModelJobElster
             //Retrieve job control data
             if (!string.IsNullOrEmpty(cppEventArgs.EventData))
             {
-                using (var input = new MemoryStream(Encoding.UTF8.GetBytes(cppEventArgs.EventData)))
+                using (var input = new StringReader(cppEventArgs.EventData))
                 {
                     var xs = new XmlSerializer(typeof(ModelJobElsterData));
                     _data = (ModelJobElsterData)xs.Deserialize(input);
