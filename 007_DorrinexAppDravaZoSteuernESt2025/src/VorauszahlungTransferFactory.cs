@@ -21,7 +21,7 @@ namespace Dorrinex.App.DravaZo.Steuern.ESt2025
         public static void TransferVorauszahlungen(VersionSession versionSession, Guid dataObjectId, string letzterAbruf)
         {
             var dsData = ApplicationFactory.Application.GetNamedObject(dataObjectId) as DataSet;
-            Form form = new FormVorauszahlung(versionSession, dsData, letzterAbruf);
+            using Form form = new FormVorauszahlung(versionSession, dsData, letzterAbruf);
             // Opens as a modal dialog and is kept off the taskbar, so only the calling window is
             // shown there while the dialog is open.
             form.ShowInTaskbar = false;
