@@ -11,7 +11,6 @@ using Dorrinex.ModelSystem.Runtime.Core;
 using DevExpress.XtraEditors;
 using Dorrinex.Steuern.Types;
 
-// ReSharper disable once CheckNamespace
 namespace Dorrinex.App.DravaZo.Steuern.EGF
 {
    public partial class Elster : XtraUserControl, ISettingsPropertyPage
