@@ -11,12 +11,12 @@ namespace Dorrinex.App.DravaZo.Steuern.EGF
         public override bool SupportsFeature(FeatureNames featureName, int year)
         {            
             // Einstellungen aus Umgebungsvariablen übernehmen
-            var supportsFeatureEuer = System.Environment.GetEnvironmentVariable("SupportsFeatureEUERYear");            
+            var supportsFeatureEuerYear = System.Environment.GetEnvironmentVariable("SupportsFeatureEUERYear");            
             // EUER is switched off from the year in SupportsFeatureEUERYear onward. With "2020",
             // year 2020 gives false and year 2019 falls through to the year-independent check. A
             // missing or non-numeric value falls through as well.
-            if (supportsFeatureEuer == null || !int.TryParse(supportsFeatureEuer, out var supportedIProOYear) || 
-                featureName != FeatureNames.EUER || year < supportedIProOYear)
+            if (supportsFeatureEuerYear == null || !int.TryParse(supportsFeatureEuerYear, out var euerOffFromYear) || 
+                featureName != FeatureNames.EUER || year < euerOffFromYear)
                 return SupportsFeature(featureName);
                 
             return false;

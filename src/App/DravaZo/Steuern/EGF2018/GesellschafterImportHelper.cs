@@ -5,11 +5,11 @@ namespace Dorrinex.App.DravaZo.Steuern.EGF2018
         public static bool ImportGesellschafter(string mandantNr)
         {
             // Starts at -1 so the result is false unless RunImport sets it to 0.
-            string iRetryCount = "-1";
-            Global.GesellschafterImport.GesellschafterImportMain.RunImport(mandantNr, ref iRetryCount);
+            string fehlerZaehler = "-1";
+            Global.GesellschafterImport.GesellschafterImportMain.RunImport(mandantNr, ref fehlerZaehler);
 
             // int.Parse throws if RunImport leaves a null or non-numeric value.
-            if (int.Parse(iRetryCount) == 0)
+            if (int.Parse(fehlerZaehler) == 0)
                 return true;
 
             return false;

@@ -8,12 +8,12 @@ namespace Dorrinex.App.DravaZo.Steuern.EGF2019
 		{
 			// Starts at "-1" so any value RunImport leaves unchanged counts as failure; only "0"
 			// means success.
-			string progressFormat = "-1";
+			string fehlerZaehler = "-1";
 
-			GesellschafterImportMain.RunImport(mandantNr, ref progressFormat);
+			GesellschafterImportMain.RunImport(mandantNr, ref fehlerZaehler);
 
 			// int.Parse throws if RunImport writes back a non-numeric string.
-			if (int.Parse(progressFormat)== 0)
+			if (int.Parse(fehlerZaehler)== 0)
 			{
 				return true;
 			}
