@@ -20,7 +20,7 @@ namespace Dorrinex.App.DravaZo.Steuern.EGF
       /// This stays false until ReadValues has run, so SettingsSaved never writes the radio group's
       /// initial selection into the model.
       /// </summary>
-      private bool _ReadValues;
+      private bool _valuesRead;
 
       public Elster(string propertyPageKey)
       {
@@ -39,10 +39,9 @@ namespace Dorrinex.App.DravaZo.Steuern.EGF
          IModelSettingsInfo settingsInfo)
       {
          // Only configs assigned to this page's key are kept.
-         var filteredConfigs = repository.GetValidConfigs(settingsInfo)
+         return repository.GetValidConfigs(settingsInfo)
             .Where(c => repository.GetElementPropertyPageKey(c, settingsInfo) ==
                         _propertyPageKey);
-         return filteredConfigs;
       }
 
       public void ReadValues(IModelSettingsInfo settingsInfo)
@@ -66,7 +65,7 @@ namespace Dorrinex.App.DravaZo.Steuern.EGF
          // writing otherwise.
          radioGroupElster.Enabled =
             versionSession.Model.EditState == ModelEditState.Editing;
-         _ReadValues = true;
+         _valuesRead = true;
       }
 
       private List<Setting> GetValidSettings(IModelSettingsInfo settingsInfo)
@@ -78,10 +77,9 @@ namespace Dorrinex.App.DravaZo.Steuern.EGF
          validKeys.AddRange(GetConfigsForPage(settingProvider.ConfigRepository,
                                settingsInfo)
                             .Select(c => c.Key));
-         var settings = new List<Setting>(
+         return new List<Setting>(
             settingProvider.GetSettings(settingsInfo).Where(
                s => validKeys.Contains(s.Key)));
-         return settings;
       }
 
       /// <summary>
@@ -116,7 +114,7 @@ namespace Dorrinex.App.DravaZo.Steuern.EGF
             "ReadValues Elster PropertyPage");
          if (versionSession.Model.EditState != ModelEditState.Editing)
             return;
-         if (!_ReadValues)
+         if (!_valuesRead)
             return;
          // EndUpdate sits in finally so it still runs if the field lookup throws.
          versionSession.Model.BeginUpdate();
