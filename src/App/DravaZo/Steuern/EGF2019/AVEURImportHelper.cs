@@ -62,7 +62,7 @@ namespace Dorrinex.App.DravaZo.Steuern.EGF2019
 
             // Must be registered before ANLUebernahme runs, since the dialog looks it up through
             // the guid string passed to it.
-            ApplicationFactory.Application.AddNamedObject(new Guid(sguid), dataSet);
+            ApplicationFactory.Application.AddNamedObject(guid, dataSet);
 
             var versionInfo = versionSession.VersionInfo;
             var model = versionSession.Model;
@@ -91,14 +91,14 @@ namespace Dorrinex.App.DravaZo.Steuern.EGF2019
                     if (eineAnlage.FibuMandant.HasValue) { mandant = eineAnlage.FibuMandant.Value; }
                     if (fiAveur != null)
                     {
-                        var fiiAVSUnderAVEUR = fiAveur.AllInstanceInfos.SingleOrDefault(f => f.ParentId == fiiEUR.Id) as FormInstanceInfo;
-                        var lfdWirtschaftsjahr = "-";
-                        if (fiiAVSUnderAVEUR != null)
+                        var fiiAvEur = fiAveur.AllInstanceInfos.SingleOrDefault(f => f.ParentId == fiiEUR.Id);
+                        var anlageAveur = "-";
+                        if (fiiAvEur != null)
                         {
                             // When an asset annex exists, the client stored on it takes precedence
                             // over the accounting client of the statement.
-                            eineAnlage = fiiAVSUnderAVEUR.FindMainFormRoot(fiEur.FormsManager.ManagingFormsFor).FindElementInHierachy<EÜREineAnlage>();
-                            lfdWirtschaftsjahr = "+";
+                            eineAnlage = fiiAvEur.FindMainFormRoot(fiEur.FormsManager.ManagingFormsFor).FindElementInHierachy<EÜREineAnlage>();
+                            anlageAveur = "+";
 
                             if (eineAnlage.AnlageEÜRAV != null)
                             {
@@ -111,7 +111,7 @@ namespace Dorrinex.App.DravaZo.Steuern.EGF2019
                         // y is the running number that GetOrCreateAnlageFürÜbernahme rebuilds. The
                         // first statement is labelled "1. Anlage EÜR: <type>".
                         row[CArtDesBetriebs] = string.Format(bezEur, y, eineAnlage.ArtDesBetriebes.Value);
-                        row[CAnlageAveur] = lfdWirtschaftsjahr;
+                        row[CAnlageAveur] = anlageAveur;
                         row[CAnlMandant] = mandant;
                         row[CSelected] = false;
                         tableZuordnung.Rows.Add(row);
@@ -120,30 +120,30 @@ namespace Dorrinex.App.DravaZo.Steuern.EGF2019
                     }
 
                 }
-                var calcDate = versionSession.ModelMetaData.Year.ToString();
+                var txtVJ = versionSession.ModelMetaData.Year.ToString();
                 var anlUebernahme = new Common.App.Steuern.UebernahmeANL.Uebernahme();
-                anlUebernahme.ANLUebernahme(versionSession.ClientId, sguid, ref info, calcDate);
-                int chosenYear;
+                anlUebernahme.ANLUebernahme(versionSession.ClientId, sguid, ref info, txtVJ);
+                int iInfo;
                 // info starts as "0" and the import proceeds only if the dialog sets it to "1".
                 // Any text that is not a number parses to 0 and cancels.
-                int.TryParse(info, out chosenYear);
-                var obj = ApplicationFactory.Application.GetNamedObject(guid);
-                if (obj != null && chosenYear == 1)
+                int.TryParse(info, out iInfo);
+                var result = ApplicationFactory.Application.GetNamedObject(guid);
+                if (result != null && iInfo == 1)
                 {
                     var autoCalcService = versionSession.GetSessionServiceOrDefault<Dorrinex.ModelSystem.Contracts.Core.IAutoCalcSessionService>();
                     // Waits for pending automatic calculations so they do not run alongside the
                     // bulk changes below.
                     autoCalcService.WaitForCalculationRunCompletion("Datenübernahme Anlagenbuchhaltung");
-                    dataSet = obj as DataSet;
+                    dataSet = result as DataSet;
                     if (dataSet != null)
                     {
                         tableAVEUER = dataSet.Tables["AVEURTable"];
-                        var tableZuordzung = dataSet.Tables["ZuordnungsTable"];
+                        tableZuordnung = dataSet.Tables["ZuordnungsTable"];
                         var chosenAnlage = string.Empty;
                         var mandant = string.Empty;
                         // Only the first row marked selected is used. If none is marked, the empty
-                        // label matches nothing and obj2 is null.
-                        foreach (DataRow drow in tableZuordzung.Rows)
+                        // label matches nothing and anlageAv is null.
+                        foreach (DataRow drow in tableZuordnung.Rows)
                         {
                             if ((bool)drow[CSelected])
                             {
@@ -152,19 +152,19 @@ namespace Dorrinex.App.DravaZo.Steuern.EGF2019
                                 break;
                             }
                         }
-                        var obj2 = GetOrCreateAnlageFürÜbernahme(euerNachFiisIst, fiAveur, fiSE, fiAvse, chosenAnlage);
-                        EÜREineAnlageAnlageAV avForel = null;
-                        EÜREineAnlageAnlageAVSE avSeObj = null;
-                        if (obj2 is EÜREineAnlageAnlageAV)
+                        var anlageAv = GetOrCreateAnlageFürÜbernahme(euerNachFiisIst, fiAveur, fiSE, fiAvse, chosenAnlage);
+                        EÜREineAnlageAnlageAV avForEur = null;
+                        EÜREineAnlageAnlageAVSE avForSe = null;
+                        if (anlageAv is EÜREineAnlageAnlageAV)
                         {
-                            avForel = obj2 as EÜREineAnlageAnlageAV;
+                            avForEur = anlageAv as EÜREineAnlageAnlageAV;
                         }
-                        else if (obj2 is EÜREineAnlageAnlageAVSE)
+                        else if (anlageAv is EÜREineAnlageAnlageAVSE)
                         {
-                            avSeObj = obj2 as EÜREineAnlageAnlageAVSE;
+                            avForSe = anlageAv as EÜREineAnlageAnlageAVSE;
                         }
 
-                        if (obj2 != null)
+                        if (anlageAv != null)
                         {
                             // Reset and transfer run in one update bracket, and the finally blocks
                             // always close it and the origin scope, even on an exception.
@@ -172,13 +172,13 @@ namespace Dorrinex.App.DravaZo.Steuern.EGF2019
                             try
                             {
                                 EÜREineAnlageAnlageAVEingabe eingabe = null;
-                                if (avForel != null)
+                                if (avForEur != null)
                                 {
-                                    eingabe = avForel.Eingabe;
+                                    eingabe = avForEur.Eingabe;
                                 }
-                                else if (avSeObj != null)
+                                else if (avForSe != null)
                                 {
-                                    eingabe = avSeObj.Eingabe;
+                                    eingabe = avForSe.Eingabe;
                                 }
 
                                 ResetData(eingabe, mandant);
@@ -188,8 +188,8 @@ namespace Dorrinex.App.DravaZo.Steuern.EGF2019
                                 versionInfo.Model.PushOrigin(Datenherkunft.Other);
                                 try
                                 {
-                                    // eingabe can be null if obj2 is neither type. ResetData would
-                                    // then have thrown first, since it does not check for null.
+                                    // eingabe can be null if anlageAv is neither type. ResetData
+                                    // would then have thrown first, since it does not check for null.
                                     TransferAnlData(eingabe, tableAVEUER);
                                 }
                                 finally
@@ -253,7 +253,7 @@ namespace Dorrinex.App.DravaZo.Steuern.EGF2019
                             // is imported.
                             if (string.Format(bezEur, y, eineAnlage.ArtDesBetriebes.Value) == selected)
                             {
-                                var fiiAvEur = fiAVEUR.AllInstanceInfos.SingleOrDefault(f => f.ParentId == fii.Id) as FormInstanceInfo;
+                                var fiiAvEur = fiAVEUR.AllInstanceInfos.SingleOrDefault(f => f.ParentId == fii.Id);
                                 var avForEur = eineAnlage.AnlageEÜRAV;
                                 if (fiiAvEur == null)
                                 {
@@ -281,7 +281,7 @@ namespace Dorrinex.App.DravaZo.Steuern.EGF2019
                                     // special-business annex of the second statement.
                                     if (string.Format(bezSE, y, x, fiiSE.RuntimeName) == selected)
                                     {
-                                        var fiiAvSE = fiAVSE.AllInstanceInfos.SingleOrDefault(f => f.ParentId == fiiSE.Id) as FormInstanceInfo;
+                                        var fiiAvSE = fiAVSE.AllInstanceInfos.SingleOrDefault(f => f.ParentId == fiiSE.Id);
                                         var avForSe = seAnlage.AnlageAVSE;
                                         if (fiiAvSE == null)
                                         {
@@ -324,12 +324,12 @@ namespace Dorrinex.App.DravaZo.Steuern.EGF2019
                 {
                     string mandant = string.Empty;
                     var seAnlage = fiiSE.FindMainFormRoot(formInfoSE.FormsManager.ManagingFormsFor) as EÜREineAnlageAnlageSE;
-                    var fiiAvSE = formInfoAVSE.AllInstanceInfos.SingleOrDefault(f => f.ParentId == fiiSE.Id) as FormInstanceInfo;
+                    var fiiAvSE = formInfoAVSE.AllInstanceInfos.SingleOrDefault(f => f.ParentId == fiiSE.Id);
                     var drow = zuordnungsTable.NewRow();
-                    var lfdWirtschaftsjahr = "-";
+                    var anlageAveur = "-";
                     if (fiiAvSE != null)
                     {
-                        lfdWirtschaftsjahr = "+";
+                        anlageAveur = "+";
                         // The as-cast assumes the root is an AVSE annex. Any other root leaves
                         // avForSe null and the next line throws.
                         var avForSe = fiiAvSE.FindMainFormRoot(formInfoAVSE.FormsManager.ManagingFormsFor) as EÜREineAnlageAnlageAVSE;
@@ -340,7 +340,7 @@ namespace Dorrinex.App.DravaZo.Steuern.EGF2019
                     }
 
                     drow[CArtDesBetriebs] = string.Format(bezSE, lfdNr, x, fiiSE.RuntimeName);
-                    drow[CAnlageAveur] = lfdWirtschaftsjahr;
+                    drow[CAnlageAveur] = anlageAveur;
                     drow[CAnlMandant] = mandant;
                     drow[CSelected] = false;
                     zuordnungsTable.Rows.Add(drow);
