@@ -56,7 +56,7 @@ namespace Dorrinex.App.DravaZo.Steuern.ESt2025
             string sGuid = id.ToString();
             // The import reports through this ref string. Only a value that parses to 1 counts as
             // success; a value that does not parse yields 0 and the result is ignored.
-            string error = "0";
+            string info = "0";
 
             //Create temporary DataTable DataSet
             var dataSet = new DataSet("AVEURDataSet");
@@ -76,15 +76,15 @@ namespace Dorrinex.App.DravaZo.Steuern.ESt2025
             uebernahmeTable.Columns.Add(CKonto, typeof(string));
             uebernahmeTable.Columns.Add(CNummer, typeof(string));
 
-            var zuordnugsTable = dataSet.Tables.Add("ZuordnungsTable");
-            zuordnugsTable.Columns.Add(CArtDesBetriebs, typeof(string));
-            zuordnugsTable.Columns.Add(CAnlageAveur, typeof(string));
-            zuordnugsTable.Columns.Add(CAnlMandant, typeof(string));
-            zuordnugsTable.Columns.Add(CSelected, typeof(bool));
+            var zuordnungsTable = dataSet.Tables.Add("ZuordnungsTable");
+            zuordnungsTable.Columns.Add(CArtDesBetriebs, typeof(string));
+            zuordnungsTable.Columns.Add(CAnlageAveur, typeof(string));
+            zuordnungsTable.Columns.Add(CAnlMandant, typeof(string));
+            zuordnungsTable.Columns.Add(CSelected, typeof(bool));
 
             // The DataSet is registered before any rows are added. Later rows still reach the
             // import because it receives the same object.
-            ApplicationFactory.Application.AddNamedObject(new Guid(sGuid), dataSet);
+            ApplicationFactory.Application.AddNamedObject(id, dataSet);
 
             VersionInfo versionInfo = versionSession.VersionInfo;
             var modelroot = versionSession.Model;
@@ -103,7 +103,7 @@ namespace Dorrinex.App.DravaZo.Steuern.ESt2025
                     // Stays empty when neither the business nor its asset schedule carries a
                     // client number.
                     var fibuMandant = string.Empty;
-                    DataRow zuordnungsRow = zuordnugsTable.NewRow();
+                    DataRow zuordnungsRow = zuordnungsTable.NewRow();
                     if (anlage.FibuMandant.HasValue)
                     {
                         fibuMandant = anlage.FibuMandant.Value;
@@ -149,20 +149,19 @@ namespace Dorrinex.App.DravaZo.Steuern.ESt2025
                     zuordnungsRow[CAnlageAveur] = anlageAveur;
                     zuordnungsRow[CAnlMandant] = fibuMandant;
                     zuordnungsRow[CSelected] = false;
-                    zuordnugsTable.Rows.Add(zuordnungsRow);
+                    zuordnungsTable.Rows.Add(zuordnungsRow);
                     index++;
                 }
 
-                int nVJ = versionSession.ModelMetaData.Year;
-                string txtVJ = nVJ.ToString();
+                string txtVJ = versionSession.ModelMetaData.Year.ToString();
                 Uebernahme uebernahmeANLFactory = new Uebernahme();
-                uebernahmeANLFactory.ANLUebernahme(versionSession.ClientId, sGuid, ref error, txtVJ);
+                uebernahmeANLFactory.ANLUebernahme(versionSession.ClientId, sGuid, ref info, txtVJ);
 
-                // A return value of false is ignored on purpose; iError then stays 0 and the check
+                // A return value of false is ignored on purpose; iInfo then stays 0 and the check
                 // below fails.
-                int.TryParse(error, out int iError);
+                int.TryParse(info, out int iInfo);
                 var result = ApplicationFactory.Application.GetNamedObject(id);
-                if (result != null && iError == 1)
+                if (result != null && iInfo == 1)
                 {
                     var autoCalcSessionService = versionSession.GetSessionServiceOrDefault<IAutoCalcSessionService>();
                     // Waits for running calculations before the model is changed, so the following
@@ -173,14 +172,14 @@ namespace Dorrinex.App.DravaZo.Steuern.ESt2025
                     if (dataSet != null)
                     {
                         uebernahmeTable = dataSet.Tables["AVEURTable"];
-                        var zuordnungstable = dataSet.Tables["ZuordnungsTable"];
+                        zuordnungsTable = dataSet.Tables["ZuordnungsTable"];
                         var artDesBetriebs = string.Empty;
                         var matchingFibuMandant = string.Empty;
                         // Only the first selected row counts. If none is selected, artDesBetriebs
                         // stays empty, no business matches, and nothing is changed.
-                        foreach (DataRow row in zuordnungstable.Rows)
+                        foreach (DataRow row in zuordnungsTable.Rows)
                         {
-                            if ((bool)row[CSelected] == true)
+                            if ((bool)row[CSelected])
                             {
                                 artDesBetriebs = row[CArtDesBetriebs] as string;
                                 matchingFibuMandant = row[CAnlMandant] as string;
@@ -257,7 +256,7 @@ namespace Dorrinex.App.DravaZo.Steuern.ESt2025
                                 versionInfo.Model.PushOrigin(Datenherkunft.Anlagenbuchhaltung);
                                 try
                                 {
-                                    TransferAnlDataToAveur(anlageEÜREAV, uebernahmeTable, versionSession.ModelMetaData.Year); ;
+                                    TransferAnlDataToAveur(anlageEÜREAV, uebernahmeTable, versionSession.ModelMetaData.Year);
                                 }
                                 finally
                                 {
