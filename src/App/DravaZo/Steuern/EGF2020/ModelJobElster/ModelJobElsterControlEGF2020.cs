@@ -74,7 +74,7 @@ namespace Dorrinex.App.DravaZo.Steuern.EGF2020.ModelJobElster
 
         public void BuildUp()
         {
-            var context = ApplicationFactory.Application.GetCreationContext(string.Empty);
+            ApplicationFactory.Application.GetCreationContext(string.Empty);
         }
 
         public bool CanClose(SaveMode parentSaveMode)

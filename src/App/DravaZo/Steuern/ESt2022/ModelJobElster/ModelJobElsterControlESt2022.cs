@@ -22,7 +22,7 @@ namespace Dorrinex.App.DravaZo.Steuern.ESt2022.ModelJobElster
 
         private System.ComponentModel.IContainer components;
 
-        [NavigationAttribute(Uri = "dorrinex-net://Dorrinex/Model/Extensions/JobIntegration/ModelJobElsterControlESt2022",
+        [NavigationAttribute(Uri = ModelJobElsterControlESt2022.Uri,
             PreferredView = ViewNames.PropertyPage)]
         public ModelJobElsterControlESt2022()
         {
