@@ -22,7 +22,7 @@ namespace Dorrinex.DatevImportCLI
       {
         m_DBConf = m_DB.OpenDB();
       }
-      return m_DBConf != null ? true : false;
+      return m_DBConf != null;
     }
 
     public static FastObjectsConfiguration DBConf()
