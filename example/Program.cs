@@ -31,7 +31,7 @@ namespace Dorrinex.Example
         {
             var host = new SampleHost();
 
-            // 1. partner import
+            // partner import
             foreach (var import in new Func<string, bool>[]
             {
                 App.DravaZo.Steuern.EGF2015.GesellschafterImportHelper.ImportGesellschafter,
@@ -44,7 +44,7 @@ namespace Dorrinex.Example
             })
                 Console.WriteLine("Partner import {0} for {1}: {2}, for 99999: {3}", import.Method.DeclaringType.Namespace.Split('.').Last(), SampleHost.Mandant, import(SampleHost.Mandant), import("99999"));
 
-            // 2. ELSTER job pages
+            // ELSTER job pages
             foreach (var name in ElsterPages)
             {
                 var page = SampleHost.Navigate("dorrinex-net://Dorrinex/Model/Extensions/JobIntegration/" + name);
@@ -55,13 +55,13 @@ namespace Dorrinex.Example
                 Console.WriteLine("ELSTER job page {0}: loaded case type 7, saved case type {1} and loaded it back, can close: {2}", name, saved.Fallart, page.CanClose(SaveMode.Save));
             }
 
-            // 3. feature configuration
+            // feature configuration
             Environment.SetEnvironmentVariable("SupportsFeatureEUERYear", "2020");
             var features = new DorrinexEGFFeatureConfiguration();
             Console.WriteLine("EGF features with SupportsFeatureEUERYear=2020: EUER 2019 {0}, EUER 2020 {1}, FileImport {2}",
                 features.SupportsFeature(FeatureNames.EUER, 2019), features.SupportsFeature(FeatureNames.EUER, 2020), features.SupportsFeature(FeatureNames.FileImport));
 
-            // 4. settings repositories
+            // settings repositories
             foreach (var session in new[] { host.Egf, host.Est })
             {
                 var repository = session.GetProviderOrDefault<Dorrinex.ModelSystem.Contracts.Core.IModelSettingsProvider>().ConfigRepository;
@@ -70,7 +70,7 @@ namespace Dorrinex.Example
                     string.Join(", ", repository.GetValidConfigs(info).Select(c => c.Key + " on " + repository.GetElementPropertyPageKey(c, info))));
             }
 
-            // 5. to 7. settings pages, each opened and closed with OK as the settings dialog does
+            // settings pages, each opened and closed with OK as the settings dialog does
             var egfFactory = new DorrinexSettingsPropertyPageFactory();
             foreach (var key in new[] { "Drucken", "Elster", "EGF", "Unbekannt" })
                 Console.WriteLine("EGF settings page {0}: {1}", key, egfFactory.CreatePropertyPage(key)?.GetType().Name ?? "none");
@@ -96,7 +96,7 @@ namespace Dorrinex.Example
                 Console.WriteLine("Print page {0} after unticking DruckDatumEnabled: {1}", page.GetType().Name, string.Join(", ", settings.Select(s => s.Key + "=" + (s.Value ?? "(none)"))));
             }
 
-            // 8. and 9. asset schedule transfers
+            // asset schedule transfers
             App.DravaZo.Steuern.ESt2025.AVEURImportHelper.TransferAVEUER(host.Est);
             foreach (var anlage in host.Est.Model.AllSubObjects.OfType<E2025.EÜREineAnlage>())
                 PrintRows("ESt2025 asset transfer, " + anlage.ArtDesBetriebes.Value, anlage.AnlageEÜRAV.Eingabe);
@@ -104,10 +104,10 @@ namespace Dorrinex.Example
             foreach (var anlage in host.Egf.Model.AllSubObjects.OfType<E2019.EÜREineAnlage>())
                 PrintRows("EGF2019 asset transfer, " + anlage.ArtDesBetriebes.Value, anlage.AnlageEÜRAV.Eingabe);
 
-            // 11. import bridge
+            // import bridge
             ImportBridge.Run();
 
-            // 10. prepayment dialog, on screen until OK or Esc
+            // prepayment dialog, on screen until OK or Esc
             var prepayments = new DataSet("Vorauszahlungen");
             var table = prepayments.Tables.Add("Vorauszahlungen");
             table.Columns.Add("Fälligkeit", typeof(string));
