@@ -92,7 +92,7 @@ namespace Dorrinex.Tests
         private FormInfo Form(FormNames name) => _host.Egf.Model.Forms.GetFormInfoOrDefault(name);
 
         [Fact]
-        public void The_selected_statement_gets_the_asset_rows_of_its_annexs_own_client()
+        public void The_selected_statement_gets_the_asset_rows_of_the_client_on_its_annex()
         {
             var eingabe = Anlagen[0].AnlageEÜRAV.Eingabe;
             eingabe.AnlMandant.Value = "20005";
